@@ -1,0 +1,19 @@
+public class JTimer
+{
+    private GetTickCountEx tick = new GetTickCountEx();
+    private long StartTM;
+    public long GetValue()
+    {
+        return tick.Value - this.StartTM;
+    }
+    public bool On(long millisecond)
+    {
+        long temp = tick.Value - StartTM;
+        return temp >= millisecond;
+    }
+
+    public void Restart()
+    {
+        this.StartTM = tick.Value;
+    }
+}
