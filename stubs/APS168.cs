@@ -35,8 +35,7 @@ namespace APS168_W32
 
         private static int Run(int Axis_ID, System.Func<SimAxis, int> Call)
         {
-            SimAxis axis = Axis(Axis_ID);
-            return axis == null ? SimAxis.NoAxis : Call(axis);
+            return SimAxis.Run(Axis(Axis_ID), Call);
         }
 
         public static int APS_initial(ref int BoardID_InBits, int Mode)
@@ -109,10 +108,7 @@ namespace APS168_W32
 
         public static int APS_get_command(int Axis_ID, ref int Command)
         {
-            int value = 0;
-            int code = Run(Axis_ID, a => { value = (int)a.GetCommand(); return 0; });
-            Command = value;
-            return code;
+            return SimAxis.Read(Axis(Axis_ID), a => a.GetCommand(), out Command);
         }
 
         public static int APS_set_command(int Axis_ID, int Command)
@@ -122,10 +118,7 @@ namespace APS168_W32
 
         public static int APS_get_position(int Axis_ID, ref int Position)
         {
-            int value = 0;
-            int code = Run(Axis_ID, a => { value = (int)a.GetEncoder(); return 0; });
-            Position = value;
-            return code;
+            return SimAxis.Read(Axis(Axis_ID), a => a.GetEncoder(), out Position);
         }
 
         public static int APS_set_position(int Axis_ID, int Position)

@@ -7,9 +7,14 @@ namespace EtherCAT_DLL
 {
     public static class CEtherCAT_DLL
     {
+        private static SimAxis Axis(ushort CardNo, ushort NodeID, ushort SlotNo)
+        {
+            return CardNo != 0 ? null : SimAxis.Get("ECAT", NodeID, SlotNo);
+        }
+
         private static short Run(ushort CardNo, ushort NodeID, ushort SlotNo, System.Func<SimAxis, int> Call)
         {
-            return (short)(CardNo != 0 ? SimAxis.NoAxis : SimAxis.Run("ECAT", NodeID, SlotNo, Call));
+            return (short)SimAxis.Run(Axis(CardNo, NodeID, SlotNo), Call);
         }
 
         public static short _ECAT_Master_Open(ref short existCard)
@@ -47,9 +52,7 @@ namespace EtherCAT_DLL
 
         public static short _ECAT_Slave_CSP_Start_Line2_Move(ushort CardNo, ushort[] NodeID, ushort[] SlotNo, int PosX, int PosY, int StrVel, int MaxVel, double Tacc, double Tdec)
         {
-            if (CardNo != 0)
-                return SimAxis.NoAxis;
-            return (short)SimAxis.MoveLine(SimAxis.Get("ECAT", NodeID[0], SlotNo[0]), PosX, SimAxis.Get("ECAT", NodeID[1], SlotNo[1]), PosY);
+            return (short)SimAxis.MoveLine(Axis(CardNo, NodeID[0], SlotNo[0]), PosX, Axis(CardNo, NodeID[1], SlotNo[1]), PosY);
         }
 
         /// <summary>Runs until stopped; Dir 0 forward, 1 backward.</summary>
@@ -81,10 +84,7 @@ namespace EtherCAT_DLL
 
         public static short _ECAT_Slave_Motion_Get_Command(ushort CardNo, ushort NodeID, ushort SlotNo, ref int Cmd)
         {
-            int value = 0;
-            short code = Run(CardNo, NodeID, SlotNo, a => { value = (int)a.GetCommand(); return 0; });
-            Cmd = value;
-            return code;
+            return (short)SimAxis.Read(Axis(CardNo, NodeID, SlotNo), a => a.GetCommand(), out Cmd);
         }
 
         public static short _ECAT_Slave_Motion_Set_Command(ushort CardNo, ushort NodeID, ushort SlotNo, int Cmd)
@@ -94,10 +94,7 @@ namespace EtherCAT_DLL
 
         public static short _ECAT_Slave_Motion_Get_Position(ushort CardNo, ushort NodeID, ushort SlotNo, ref int Pos)
         {
-            int value = 0;
-            short code = Run(CardNo, NodeID, SlotNo, a => { value = (int)a.GetEncoder(); return 0; });
-            Pos = value;
-            return code;
+            return (short)SimAxis.Read(Axis(CardNo, NodeID, SlotNo), a => a.GetEncoder(), out Pos);
         }
 
         public static short _ECAT_Slave_Motion_Set_Position(ushort CardNo, ushort NodeID, ushort SlotNo, int Pos)
@@ -108,18 +105,18 @@ namespace EtherCAT_DLL
         /// <summary>Mdone is 0 once the motion is done.</summary>
         public static short _ECAT_Slave_Motion_Get_Mdone(ushort CardNo, ushort NodeID, ushort SlotNo, ref ushort Mdone)
         {
-            ushort value = 0;
-            short code = Run(CardNo, NodeID, SlotNo, a => { value = (ushort)(a.Busy ? 1 : 0); return 0; });
-            Mdone = value;
+            int value;
+            short code = (short)SimAxis.Read(Axis(CardNo, NodeID, SlotNo), a => (a.Busy ? 1 : 0), out value);
+            Mdone = (ushort)value;
             return code;
         }
 
         /// <summary>Bit 0 ALM, 1 PEL, 2 MEL, 3 ORG, 7 SVON.</summary>
         public static short _ECAT_Slave_Motion_Get_IO_Status(ushort CardNo, ushort NodeID, ushort SlotNo, ref ushort Status)
         {
-            ushort value = 0;
-            short code = Run(CardNo, NodeID, SlotNo, a => { value = (ushort)a.IOBits(); return 0; });
-            Status = value;
+            int value;
+            short code = (short)SimAxis.Read(Axis(CardNo, NodeID, SlotNo), a => a.IOBits(), out value);
+            Status = (ushort)value;
             return code;
         }
 

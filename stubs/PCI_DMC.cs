@@ -7,9 +7,14 @@ namespace PCI_DMC
 {
     public static class CPCI_DMC
     {
+        private static SimAxis Axis(ushort CardNo, ushort NodeID, ushort SlotID)
+        {
+            return CardNo != 0 ? null : SimAxis.Get("DMC", NodeID, SlotID);
+        }
+
         private static short Run(ushort CardNo, ushort NodeID, ushort SlotID, System.Func<SimAxis, int> Call)
         {
-            return (short)(CardNo != 0 ? SimAxis.NoAxis : SimAxis.Run("DMC", NodeID, SlotID, Call));
+            return (short)SimAxis.Run(Axis(CardNo, NodeID, SlotID), Call);
         }
 
         public static short _DMC_01_open(ref short existCard)
@@ -47,9 +52,7 @@ namespace PCI_DMC
 
         public static short _DMC_01_start_ta_line2(ushort CardNo, ushort[] NodeID, ushort[] SlotID, int PosX, int PosY, int StrVel, int MaxVel, double Tacc, double Tdec)
         {
-            if (CardNo != 0)
-                return SimAxis.NoAxis;
-            return (short)SimAxis.MoveLine(SimAxis.Get("DMC", NodeID[0], SlotID[0]), PosX, SimAxis.Get("DMC", NodeID[1], SlotID[1]), PosY);
+            return (short)SimAxis.MoveLine(Axis(CardNo, NodeID[0], SlotID[0]), PosX, Axis(CardNo, NodeID[1], SlotID[1]), PosY);
         }
 
         /// <summary>Runs until stopped; Dir 0 forward, 1 backward.</summary>
@@ -81,10 +84,7 @@ namespace PCI_DMC
 
         public static short _DMC_01_get_command(ushort CardNo, ushort NodeID, ushort SlotID, ref int Cmd)
         {
-            int value = 0;
-            short code = Run(CardNo, NodeID, SlotID, a => { value = (int)a.GetCommand(); return 0; });
-            Cmd = value;
-            return code;
+            return (short)SimAxis.Read(Axis(CardNo, NodeID, SlotID), a => a.GetCommand(), out Cmd);
         }
 
         public static short _DMC_01_set_command(ushort CardNo, ushort NodeID, ushort SlotID, int Cmd)
@@ -94,10 +94,7 @@ namespace PCI_DMC
 
         public static short _DMC_01_get_position(ushort CardNo, ushort NodeID, ushort SlotID, ref int Pos)
         {
-            int value = 0;
-            short code = Run(CardNo, NodeID, SlotID, a => { value = (int)a.GetEncoder(); return 0; });
-            Pos = value;
-            return code;
+            return (short)SimAxis.Read(Axis(CardNo, NodeID, SlotID), a => a.GetEncoder(), out Pos);
         }
 
         public static short _DMC_01_set_position(ushort CardNo, ushort NodeID, ushort SlotID, int Pos)
@@ -108,18 +105,18 @@ namespace PCI_DMC
         /// <summary>MC_done is 0 once the motion is done.</summary>
         public static short _DMC_01_motion_done(ushort CardNo, ushort NodeID, ushort SlotID, ref ushort MC_done)
         {
-            ushort value = 0;
-            short code = Run(CardNo, NodeID, SlotID, a => { value = (ushort)(a.Busy ? 1 : 0); return 0; });
-            MC_done = value;
+            int value;
+            short code = (short)SimAxis.Read(Axis(CardNo, NodeID, SlotID), a => (a.Busy ? 1 : 0), out value);
+            MC_done = (ushort)value;
             return code;
         }
 
         /// <summary>Bit 0 ALM, 1 PEL, 2 MEL, 3 ORG, 7 SVON.</summary>
         public static short _DMC_01_get_io_status(ushort CardNo, ushort NodeID, ushort SlotID, ref ushort Status)
         {
-            ushort value = 0;
-            short code = Run(CardNo, NodeID, SlotID, a => { value = (ushort)a.IOBits(); return 0; });
-            Status = value;
+            int value;
+            short code = (short)SimAxis.Read(Axis(CardNo, NodeID, SlotID), a => a.IOBits(), out value);
+            Status = (ushort)value;
             return code;
         }
 

@@ -43,11 +43,17 @@ namespace Stubs
             return axis;
         }
 
-        /// <summary>Runs Call on the axis, or gives NoAxis when it is not there.</summary>
-        public static int Run(string Card, int Station, int Axis, Func<SimAxis, int> Call)
+        /// <summary>Runs Call on Axis, or gives NoAxis when it is null.</summary>
+        public static int Run(SimAxis Axis, Func<SimAxis, int> Call)
         {
-            SimAxis axis = Get(Card, Station, Axis);
-            return axis == null ? NoAxis : Call(axis);
+            return Axis == null ? NoAxis : Call(Axis);
+        }
+
+        /// <summary>Reads a value of Axis, or gives NoAxis when it is null.</summary>
+        public static int Read(SimAxis Axis, Func<SimAxis, double> Value, out int Result)
+        {
+            Result = Axis == null ? 0 : (int)Value(Axis);
+            return Axis == null ? NoAxis : Done;
         }
 
         public bool Busy

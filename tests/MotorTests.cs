@@ -121,7 +121,7 @@ public class MotorTests
     }
 
     [Fact]
-    public void AbsentStationRaisesAlarm1002()
+    public void BadPortsRaiseAlarms()
     {
         Motor motor = new Motor { CardType = MotionCardType.DELTA_DMCMotor, Port = "070", Name = "MotorX" };
         motor.Initial();
@@ -129,6 +129,9 @@ public class MotorTests
         motor.Refresh();
         Assert.Equal("1002", SDKPara.Arm.ArmUIList[0].Code);
         Assert.Contains("MotorX", SDKPara.Arm.ArmUIList[0].Content);
+
+        new Motor { CardType = MotionCardType.AMP204C, Port = "0A1" }.Initial();
+        Assert.Equal("1000", SDKPara.Arm.ArmUIList[1].Code);
     }
 
     [Fact]
