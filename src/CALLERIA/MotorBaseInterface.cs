@@ -112,6 +112,12 @@ namespace CALLERIA
             return Pos * (this.InvertComPos ? -this.GearRatio : this.GearRatio);
         }
 
+        /// <summary>mm to encoder counts.</summary>
+        private double Count(double Pos)
+        {
+            return Pos * (this.InvertEncPos ? -this.EncGearRatio : this.EncGearRatio);
+        }
+
         protected MotorSPDPara Speed()
         {
             MotorSPDPara spd = new MotorSPDPara();
@@ -214,12 +220,12 @@ namespace CALLERIA
             {
                 return this.GetPos();
             }
-            return this.CardEncoder() / (this.InvertEncPos ? -this.EncGearRatio : this.EncGearRatio);
+            return this.CardEncoder() / this.Count(1.0);
         }
 
         public void SetEncPos(double EncPos)
         {
-            this.CardSetEncoder(EncPos * (this.InvertEncPos ? -this.EncGearRatio : this.EncGearRatio));
+            this.CardSetEncoder(this.Count(EncPos));
         }
 
         public double GetWorkSpeed()
