@@ -18,7 +18,9 @@ public class DESEncryption
         CryptoStream CS = new CryptoStream(MS, DSCSP.CreateDecryptor(Encoding.Default.GetBytes(strKey), Encoding.Default.GetBytes(strIV)), CryptoStreamMode.Read);
         StreamReader SR = new StreamReader(CS);
 
-        string strPass = SR.ReadLine();
+        // The whole text is read, less the one line break that StringEncrypt's WriteLine added.
+        string strPass = SR.ReadToEnd();
+        strPass = strPass.Substring(0, strPass.Length - (strPass.EndsWith("\r\n") ? 2 : strPass.EndsWith("\n") ? 1 : 0));
 
         SR.Close();
         CS.Close();
@@ -49,7 +51,7 @@ public class DESEncryption
     public static XmlDocument XmlLoadDecrypt(string filePath)
     {
         XmlDocument xmlDoc = new XmlDocument();
-        FileStream fs = new FileStream(filePath, FileMode.Open);
+        FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read);
         byte[] buffer = new byte[fs.Length];
         fs.Read(buffer, 0, buffer.Length);
         fs.Close();

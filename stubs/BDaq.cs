@@ -69,6 +69,12 @@ namespace Automation.BDaq
             return ErrorCode.Success;
         }
 
+        /// <summary>Lets the device go.</summary>
+        public void Dispose()
+        {
+            Initialized = false;
+        }
+
         public ErrorCode Read(int port, out byte data)
         {
             byte[] states;

@@ -27,6 +27,12 @@ public class CommonTests
         Assert.False(arm._ErrorNow);
         Assert.Empty(arm.ArmUIList);
         Assert.False(arm.Initial("NoSuchTable.xml"));
+
+        string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
+        File.WriteAllText(path, "<AlarmTable><!-- door --><A7 Type=\"W\" Content=\"Door\" DoStop=\"False\"/></AlarmTable>");
+        Assert.True(arm.Initial(path));
+        arm.ShowAlarm("7");
+        Assert.True(arm._WarningNow);
     }
 
     [Fact]
@@ -100,5 +106,37 @@ public class CommonTests
         Thread.Sleep(500);
         Assert.False(client.IsConnect);
         client.Close();
+    }
+
+    [Fact]
+    public void TcpIpClientReconnectsWhenTheServerClosesAndStopsOnDispose()
+    {
+        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        TcpIpClient client = new TcpIpClient { IP = "127.0.0.1", Port = ((IPEndPoint)listener.LocalEndpoint).Port };
+        int lines = 0, nulls = 0;
+        client.ReceiveData += (s, e) => { if (client.RecvData == null) nulls++; else lines++; };
+        client.Open();
+        using (TcpClient server = listener.AcceptTcpClient())
+        {
+            byte[] line = System.Text.Encoding.ASCII.GetBytes("START 3\n");
+            server.GetStream().Write(line, 0, line.Length);
+            Assert.True(WaitFor(() => lines == 1));
+        }
+        Assert.True(WaitFor(() => listener.Pending()));
+        Assert.Equal(0, nulls);
+        using (TcpClient server = listener.AcceptTcpClient())
+        {
+            NetworkStream stream = server.GetStream();
+            Assert.True(WaitFor(() => client.IsConnect));
+            client.Dispose();
+            Thread.Sleep(200);
+            byte[] buffer = new byte[256];
+            while (stream.DataAvailable)
+                stream.Read(buffer, 0, buffer.Length);
+            stream.ReadTimeout = 3000;
+            Assert.Equal(0, stream.Read(buffer, 0, buffer.Length));
+        }
+        listener.Stop();
     }
 }

@@ -86,6 +86,7 @@ public class MotorTests
         Motor motor = Ready(MotionCardType.PCI7856, "000");
         motor.SetPos(5);
         Assert.Equal(5, motor.GetPos(), 6);
+        Assert.False(motor.Goto(1000));
         motor.SoftLimitN = -10;
         motor.SoftLimitP = 50;
         Assert.False(motor.Goto(60));

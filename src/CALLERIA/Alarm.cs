@@ -124,10 +124,9 @@ namespace CALLERIA
             XmlElement rootNode = (XmlElement)doc.SelectSingleNode("AlarmTable");
             if (rootNode != null)
             {
-                // ChildNodes also holds comments and text nodes, and the cast to XmlElement below
-                // throws on them, as does Convert.ToBoolean on a DoStop that is neither "True" nor
-                // "False"; these are not caught.
-                XmlNodeList nodeList = rootNode.ChildNodes;
+                // Only the element children are read, so comments are skipped. Convert.ToBoolean
+                // throws on a DoStop that is neither "True" nor "False"; this is not caught.
+                XmlNodeList nodeList = rootNode.SelectNodes("*");
                 string nodeListLastName = "";
                 for (int i = 0; i < nodeList.Count; i++)
                 {

@@ -659,8 +659,8 @@ namespace CALLERIA
 			this.mInvertEncPos = false;
 			// These two fields are set directly, not through the properties, so nothing is sent to
 			// a card here. dMotor is still null at this point in any case.
-			this.mSoftLimitN = 999.0;
-			this.mSoftLimitP = -999.0;
+			this.mSoftLimitN = -999.0;
+			this.mSoftLimitP = 999.0;
 			this.HomeHighSpd = 5.0;
 			this.HomeLowSpd = 0.5;
 			this.HomePos = 0.1;

@@ -79,6 +79,7 @@ namespace CALLERIA
                     };
                     if (!diCtrl.Initialized)
                     {
+                        diCtrl.Dispose();
                         return false;
                     }
                     ADVENTECH_DiCtrl.Add(diCtrl);

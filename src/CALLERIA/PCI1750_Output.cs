@@ -70,6 +70,7 @@ namespace CALLERIA
                     };
                     if (!doCtrl.Initialized)
                     {
+                        doCtrl.Dispose();
                         return false;
                     }
                     ADVENTECH_DoCtrl.Add(doCtrl);

@@ -69,6 +69,7 @@ namespace CALLERIA
                     MT.SelectedDevice = new DeviceInformation(s_DevieceName);
                     if (!MT.Initialized)
                     {
+                        MT.Dispose();
                         return false;
                     }
                     ADVENTECH_DoCtrl.Add(MT);

@@ -97,6 +97,7 @@ namespace CALLERIA
         /// </summary>
         protected void ConnectHandle()
         {
+            Reconnect:
             while (true)
             {
                 try
@@ -107,8 +108,8 @@ namespace CALLERIA
                     DisposeConnect();
                     DisposeThread_ReadData();
 
-                    // This is the only place the connect thread checks bBreakConnect, so Close
-                    // takes effect when the next connect cycle begins.
+                    // Close takes effect here, when the next connect cycle begins; the keep-alive
+                    // loop below ends on bBreakConnect to reach it.
                     if (bBreakConnect) return;
 
                     myTcpClient = new TcpClient();
@@ -140,7 +141,7 @@ namespace CALLERIA
             {
                 // Keep-alive: "TestLink" goes out every second. A write that fails on a broken
                 // link throws and leaves this loop, which leads into a reconnect.
-                while (myTcpClient.Connected) //連線狀態中
+                while (myTcpClient.Connected && !bBreakConnect) //連線狀態中
                 {
                     Send("TestLink");
                     Thread.Sleep(1000);
@@ -150,9 +151,9 @@ namespace CALLERIA
             catch
             {
             }
-            // Once the keep-alive loop ends, the method calls itself to start a fresh connect
-            // cycle, so this thread only ends through the bBreakConnect check.
-            ConnectHandle();
+            // Once the keep-alive loop ends, a fresh connect cycle starts, so this thread only ends
+            // through the bBreakConnect check.
+            goto Reconnect;
         }
 
         /// <summary>
@@ -162,7 +163,7 @@ namespace CALLERIA
         {
             bBreakConnect = false;
 
-            Thread_Connect = new Thread(ConnectHandle);
+            Thread_Connect = new Thread(ConnectHandle) { IsBackground = true };
             Thread_Connect.Start();
         }
 
@@ -173,7 +174,7 @@ namespace CALLERIA
         {
             bBreakReadData = false;
 
-            Thread_ReadData = new Thread(_ReceiveData);
+            Thread_ReadData = new Thread(_ReceiveData) { IsBackground = true };
             Thread_ReadData.Start();
         }
 
@@ -212,8 +213,9 @@ namespace CALLERIA
                 try
                 {
                     // ReadLine blocks until a newline arrives and returns null once the server
-                    // closes the stream. The event then fires with RecvData null.
+                    // closes the stream, which ends this thread; the keep-alive then reconnects.
                     _RecvData = myStreamReader.ReadLine();
+                    if (_RecvData == null) break;
 
                     if (ReceiveData != null)
                     {
@@ -351,6 +353,7 @@ namespace CALLERIA
             {
                 components.Dispose();
             }
+            if (disposing) Close();
             base.Dispose(disposing);
         }
 
