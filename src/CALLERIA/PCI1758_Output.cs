@@ -64,15 +64,14 @@ namespace CALLERIA
                             return true;
                         }
                     }
-                    InstantDoCtrl MT;
-                    MT = new InstantDoCtrl();
-                    MT.SelectedDevice = new DeviceInformation(s_DevieceName);
-                    if (!MT.Initialized)
+                    InstantDoCtrl doCtrl = new InstantDoCtrl();
+                    doCtrl.SelectedDevice = new DeviceInformation(s_DevieceName);
+                    if (!doCtrl.Initialized)
                     {
-                        MT.Dispose();
+                        doCtrl.Dispose();
                         return false;
                     }
-                    ADVENTECH_DoCtrl.Add(MT);
+                    ADVENTECH_DoCtrl.Add(doCtrl);
                     return true;
                 }
             }
