@@ -14,7 +14,7 @@ namespace CALLERIA
         private int s_BitGroupNo;//P00
         private int s_BitNo;
         private int s_CardNo = 0;
-        private string s_DevieceName;
+        private string s_DeviceName;
 
         public override void Dispose()
         {            
@@ -26,7 +26,7 @@ namespace CALLERIA
             {
                 // The card is found by its device description, which Initial builds from the board
                 // ID.
-                if (ADVENTECH_DiCtrl[i].SelectedDevice.Description == s_DevieceName)
+                if (ADVENTECH_DiCtrl[i].SelectedDevice.Description == s_DeviceName)
                 {
                     {
                         byte data = 0;
@@ -56,7 +56,7 @@ namespace CALLERIA
                 if (Port.Length == 5)
                 {
                     s_CardNo = Convert.ToUInt16(Port.Substring(0, 3));
-                    s_DevieceName = "PCI-1750," + "BID#" + s_CardNo.ToString();
+                    s_DeviceName = "PCI-1750,BID#" + s_CardNo.ToString();
                     int BitNo = Convert.ToUInt16(Port.Substring(3, 2));
                     s_BitGroupNo = BitNo / 8;
                     s_BitNo = BitNo % 8;
@@ -68,14 +68,14 @@ namespace CALLERIA
                     }
                     for (int i = 0; i < ADVENTECH_DiCtrl.Count; i++)//卡的配置相同，不要重复创建，导致GPIO状态控制出了问题.
                     {
-                        if (ADVENTECH_DiCtrl[i].SelectedDevice.Description == s_DevieceName)
+                        if (ADVENTECH_DiCtrl[i].SelectedDevice.Description == s_DeviceName)
                         {
                             return true;
                         }
                     }
                     InstantDiCtrl diCtrl = new InstantDiCtrl
                     {
-                        SelectedDevice = new DeviceInformation(s_DevieceName)
+                        SelectedDevice = new DeviceInformation(s_DeviceName)
                     };
                     if (!diCtrl.Initialized)
                     {

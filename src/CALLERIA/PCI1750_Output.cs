@@ -16,7 +16,7 @@ namespace CALLERIA
         private int s_BitGroupNo;
         private int s_BitNo;
         private int s_CardNo = 0;
-        private string s_DevieceName;
+        private string s_DeviceName;
 
         public override void Dispose()
         {
@@ -26,7 +26,7 @@ namespace CALLERIA
         {
             for (int i = 0; i < ADVENTECH_DoCtrl.Count; i++)
             {
-                if (ADVENTECH_DoCtrl[i].SelectedDevice.Description == s_DevieceName)
+                if (ADVENTECH_DoCtrl[i].SelectedDevice.Description == s_DeviceName)
                 {
                         if (s_BitGroupNo < ADVENTECH_DoCtrl[i].Features.PortCount)
                         {
@@ -52,21 +52,21 @@ namespace CALLERIA
                 if (Port.Length == 5)
                 {
                     s_CardNo = Convert.ToUInt16(Port.Substring(0, 3));
-                    s_DevieceName = "PCI-1750," + "BID#" + s_CardNo.ToString();
+                    s_DeviceName = "PCI-1750,BID#" + s_CardNo.ToString();
                     int BitNo = Convert.ToUInt16(Port.Substring(3, 2));
                     s_BitGroupNo = BitNo / 8;
                     s_BitNo = BitNo % 8;
                     // Reuse the controller if the same card is already open.
                     for (int i = 0; i < ADVENTECH_DoCtrl.Count; i++)//卡的配置相同，不要重复创建，导致GPIO状态控制出了问题.
                     {
-                        if (ADVENTECH_DoCtrl[i].SelectedDevice.Description == s_DevieceName)
+                        if (ADVENTECH_DoCtrl[i].SelectedDevice.Description == s_DeviceName)
                         {
                             return true;
                         }
                     }
                     InstantDoCtrl doCtrl = new InstantDoCtrl
                     {
-                        SelectedDevice = new DeviceInformation(s_DevieceName)
+                        SelectedDevice = new DeviceInformation(s_DeviceName)
                     };
                     if (!doCtrl.Initialized)
                     {
@@ -87,7 +87,7 @@ namespace CALLERIA
         {
             for (int i = 0; i < ADVENTECH_DoCtrl.Count; i++)
             {
-                if (ADVENTECH_DoCtrl[i].SelectedDevice.Description == s_DevieceName)
+                if (ADVENTECH_DoCtrl[i].SelectedDevice.Description == s_DeviceName)
                 {
                     // GetState has to run first: it refreshes portData, so writing the port back
                     // changes only this bit. If the bit is already off, or the read fails, nothing
@@ -115,7 +115,7 @@ namespace CALLERIA
         {
             for (int i = 0; i < ADVENTECH_DoCtrl.Count; i++)
             {
-                if (ADVENTECH_DoCtrl[i].SelectedDevice.Description == s_DevieceName)
+                if (ADVENTECH_DoCtrl[i].SelectedDevice.Description == s_DeviceName)
                 {
                     // Returns false, without writing, when the bit is already on, so false does
                     // not by itself mean the output is off.

@@ -14,7 +14,7 @@ namespace CALLERIA
         private int s_BitGroupNo;
         private int s_BitNo;
         private int s_CardNo = 0;
-        private string s_DevieceName;
+        private string s_DeviceName;
 
         public override void Dispose()
         {            
@@ -24,7 +24,7 @@ namespace CALLERIA
         {
             for (int i = 0; i < ADVENTECH_DiCtrl.Count; i++)
             {
-                if (ADVENTECH_DiCtrl[i].SelectedDevice.Description == s_DevieceName)
+                if (ADVENTECH_DiCtrl[i].SelectedDevice.Description == s_DeviceName)
                 {
                     {
                         byte data = 0;
@@ -52,21 +52,21 @@ namespace CALLERIA
                 if (Port.Length == 5)
                 {
                     s_CardNo = Convert.ToUInt16(Port.Substring(0, 3));
-                    s_DevieceName = "PCI-1758UDIO,BID" +"#" + s_CardNo.ToString();
+                    s_DeviceName = "PCI-1758UDIO,BID#" + s_CardNo.ToString();
                     int BitNo = Convert.ToUInt16(Port.Substring(3, 2));
                     s_BitGroupNo = BitNo / 8;
                     s_BitNo = BitNo % 8;
                     // Reuse the controller if the same card is already open.
                     for (int i = 0; i < ADVENTECH_DiCtrl.Count; i++)//卡的配置相同，不要重复创建，导致GPIO状态控制出了问题.
                     {
-                        if (ADVENTECH_DiCtrl[i].SelectedDevice.Description == s_DevieceName)
+                        if (ADVENTECH_DiCtrl[i].SelectedDevice.Description == s_DeviceName)
                         {
                             return true;
                         }
                     }
                     InstantDiCtrl diCtrl = new InstantDiCtrl
                     {
-                        SelectedDevice = new DeviceInformation(s_DevieceName)
+                        SelectedDevice = new DeviceInformation(s_DeviceName)
                     };
                     if (!diCtrl.Initialized)
                     {
