@@ -38,8 +38,7 @@ public class GetTickCountEx
             {
                 value = Environment.TickCount;
             }
-            double dbValue = ((double)value * 1000) / ((double)this.frequency);
-            return (long)dbValue;
+            return (long)((double)value * 1000 / this.frequency);
         }
     }
 }

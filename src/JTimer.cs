@@ -8,8 +8,7 @@ public class JTimer
     }
     public bool On(long millisecond)
     {
-        long temp = tick.Value - StartTM;
-        return temp >= millisecond;
+        return GetValue() >= millisecond;
     }
 
     public void Restart()

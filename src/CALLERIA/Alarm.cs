@@ -185,7 +185,7 @@ namespace CALLERIA
                     mArm.DateTime = DateTime.Now.ToString("G");
                     if (content != null)
                     {
-                        mArm.Content = content == null ? mArm.Content : content;
+                        mArm.Content = content;
                     }
                     ArmUIList.Add(mArm);
                     DoRefresh = true;
